@@ -531,6 +531,9 @@ public class AppEventHandler : MonoBehaviour, MobusiMediationDelegate
 
         Bridge.loadCurrentPlayerScore(appData.LeaderboardId);
 
+        if (!achievementsLoaded)
+            InitAchievements();
+
         for (int i = 0; i < AchievementPoints.Length; i++)
         {
             if (GameData.LoadHighScore() >= AchievementPoints[i])

@@ -1,0 +1,11 @@
+namespace Purchases
+{
+    /// <summary>How a vehicle or character is unlocked.</summary>
+    public enum CurrencyType
+    {
+        Free,
+        Coins,
+        RealMoney,
+        TrophyAchievement
+    }
+}
