@@ -38,7 +38,13 @@ while (!Application.HasQuit && (line = Console.ReadLine()) != null)
             case "screen": PrintScreen(); continue;
             default:
                 string[] target = words[0].Split('.', 2);
-                Host.Objects.Last(o => o.activeSelf && o.name == target[0]).SendMessage(target[1], arg);
+                GameObject receiver = Host.Objects.LastOrDefault(o => o.activeSelf && o.name == target[0]);
+                if (receiver == null || target.Length < 2)
+                {
+                    Console.WriteLine("  no active object " + target[0] + ", or no method named");
+                    continue;
+                }
+                receiver.SendMessage(target[1], arg);
                 break;
         }
         Host.RunFrame();
