@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using AlleTro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -14,6 +15,7 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public abstract class GameTest
 {
+    protected const string BuckPack = "com.lc.real.motor.bike.racing.buckpack01";
     static readonly string prefsFile = Path.Combine(Path.GetTempPath(), "game-tests-prefs.txt");
     static readonly List<KeyValuePair<FieldInfo, object>> firstValues = new List<KeyValuePair<FieldInfo, object>>();
 
@@ -88,6 +90,12 @@ public abstract class GameTest
     protected static Dialog OpenDialog()
     {
         return Host.Objects.Where(o => o.activeSelf).Select(o => o.GetComponent<Dialog>()).LastOrDefault(d => d != null);
+    }
+
+    /// <summary>How many menu interstitials the game has shown.</summary>
+    protected static int MenuAdsShown()
+    {
+        return Bridge.AnalyticsEvents.FindAll(e => e == "Ads/Show Static/main-menu").Count;
     }
 
     protected static string Term(string term)

@@ -14,7 +14,6 @@ public class JobTests : GameTest
     const string Vehicle = "com.lc.real.motor.bike.racing.vehicle03";
     const string Character = "com.lc.real.motor.bike.racing.character03";
     const string CoinPack = "com.lc.real.motor.bike.racing.coinpack01";
-    const string BuckPack = "com.lc.real.motor.bike.racing.buckpack01";
 
     [Fact]
     public void NativeSwipeMessageRaisesOnSwipe()
@@ -273,18 +272,17 @@ public class JobTests : GameTest
     {
         GameData.SaveTutorial(false);
         Launch();
-        Func<int> shown = () => Bridge.AnalyticsEvents.Count(e => e == "Ads/Show Static/main-menu");
         Host.RunSeconds(4);
-        Assert.Equal(1, shown());
+        Assert.Equal(1, MenuAdsShown());
 
         // The blank network has no interstitial ready 30 s on, so the menu fetches one then.
         Host.RunSeconds(49);
-        Assert.Equal(1, shown());
+        Assert.Equal(1, MenuAdsShown());
         AppEventHandler.ResetAdvertisingTimer();
         Host.RunSeconds(20);
-        Assert.Equal(1, shown());
+        Assert.Equal(1, MenuAdsShown());
         Host.RunSeconds(11);
-        Assert.Equal(2, shown());
+        Assert.Equal(2, MenuAdsShown());
     }
 
     [Fact]

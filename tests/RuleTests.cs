@@ -8,13 +8,6 @@ using Xunit;
 /// <summary>The rules, branches and error paths that the jobs rest on.</summary>
 public class RuleTests : GameTest
 {
-    const string BuckPack = "com.lc.real.motor.bike.racing.buckpack01";
-
-    static int Shown()
-    {
-        return Bridge.AnalyticsEvents.FindAll(e => e == "Ads/Show Static/main-menu").Count;
-    }
-
     // Purchases
 
     [Theory]
@@ -238,7 +231,7 @@ public class RuleTests : GameTest
         Bridge.Owned.Add(AppEventHandler.NoAdsId);
         Launch();
         Host.RunSeconds(40);
-        Assert.Equal(0, Shown());
+        Assert.Equal(0, MenuAdsShown());
     }
 
     [Fact]
@@ -273,12 +266,12 @@ public class RuleTests : GameTest
         Assert.True(Find("Mail").activeSelf);
 
         MobusiMediation.FetchInterstitialAd();
-        int shown = Shown();
+        int shown = MenuAdsShown();
         Host.SendToAll("OnApplicationFocus", true);
-        Assert.Equal(shown, Shown());
+        Assert.Equal(shown, MenuAdsShown());
         Host.RunSeconds(5.1f);
         Host.SendToAll("OnApplicationFocus", true);
-        Assert.Equal(shown + 1, Shown());
+        Assert.Equal(shown + 1, MenuAdsShown());
     }
 
     [Fact]
