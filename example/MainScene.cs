@@ -40,10 +40,11 @@ public static class MainScene
         Set(gui, "highScoreLabel", Label("HighScore"));
         GameObject banner = NewObject("BoostBanner", false);
         Set(gui, "boostBanner", banner);
-        LabelFields(banner.AddComponent<ShopBoostBannerController>());
-        Set(banner.GetComponent<ShopBoostBannerController>(), "starterPack", NewObject("StarterPack", true));
-        Set(banner.GetComponent<ShopBoostBannerController>(), "boostPack", NewObject("BoostPack", false));
-        Set(banner.GetComponent<ShopBoostBannerController>(), "starterLimitedOfferController", banner.AddComponent<TimerOfferController>());
+        ShopBoostBannerController shop = banner.AddComponent<ShopBoostBannerController>();
+        LabelFields(shop);
+        Set(shop, "starterPack", NewObject("StarterPack", true));
+        Set(shop, "boostPack", NewObject("BoostPack", false));
+        Set(shop, "starterLimitedOfferController", banner.AddComponent<TimerOfferController>());
         new GameObject("GUICallbacks").AddComponent<GUICallbacks>();
 
         Set(new GameObject("SocialRewardController").AddComponent<SocialRewardController>(), "rewardClaimedParticles", NewObject("RewardParticles", false));
