@@ -521,7 +521,9 @@ public class AppEventHandler : MonoBehaviour, MobusiMediationDelegate
 
     public void OnGameCenterAuth(bool resultIsSucceeded)
     {
-        GameData.SavePlayerConnected(true);
+        GameData.SavePlayerConnected(resultIsSucceeded);
+        if (!resultIsSucceeded)
+            return;
 
         if (GameData.LoadShowingLeaderboard())
         {
@@ -659,12 +661,11 @@ public class AppEventHandler : MonoBehaviour, MobusiMediationDelegate
                     {
                         ShopCharacter.Instance.buying = false;
                     }
+                    if (GUIController.Instance != null)
+                    {
+                        GUIController.Instance.ShowBanner();
+                    }
                 }
-            }
-
-            if (GUIController.Instance != null)
-            {
-                GUIController.Instance.ShowBanner();
             }
         }
 

@@ -112,10 +112,9 @@ public class ShopBoostBannerController : MonoBehaviour
 	{
 		// onTransactionFinished removes itself after the first result, whether it succeeded or
 		// failed.
-		AppEventHandler.Instance.OnTransactionFinished += onTransactionFinished;
-
 		if(PatternSystem.instance.GetLoadingComplete())
 		{
+			AppEventHandler.Instance.OnTransactionFinished += onTransactionFinished;
 			ShopCharacter.instance.buying = true;
 			AlleTro.Bridge.buyProduct(packId);
 		}

@@ -233,6 +233,10 @@ public class JobTests : GameTest
         Bridge.Disconnect();
         Frames(1);
         Assert.False(GameData.LoadPlayerConnected());
+
+        Relaunch();
+        Frames(1);
+        Assert.False(GameData.LoadPlayerConnected());
     }
 
     [Fact]

@@ -119,7 +119,7 @@ namespace AlleTro
 
         public static void initGameCenterManager()
         {
-            if (SignedIn) Reply("GAME_CENTER_PLAYER_AUTHENTICATED", () => OnGameCenterAuth?.Invoke(true));
+            Reply("GAME_CENTER_PLAYER_AUTHENTICATED", () => OnGameCenterAuth?.Invoke(SignedIn));
         }
 
         /// <summary>The player signs out (the host's or a test's call).</summary>
