@@ -72,13 +72,13 @@ public class ShopBoostBannerController : MonoBehaviour
 	{
 		// The limited offer's own product id is priced while the offer runs, and the regular shop
 		// id after it expires. This choice must match the one in OnStarterPackClicked.
-		starterPackPrice.text = AlleTro.Bridge.getProductLocalizedPrice(starterLimitedOfferController.OfferHasExpired()? "com.lc.real.motor.bike.racing.starterpackshop" : "com.lc.real.motor.bike.racing.packstarter"); 
-		boostPackPrice.text = AlleTro.Bridge.getProductLocalizedPrice("com.lc.real.motor.bike.racing.boostpack");
+		starterPackPrice.text = AlleTro.Bridge.getProductLocalizedPrice(starterLimitedOfferController.OfferHasExpired()? AppEventHandler.PackStarterShopId : AppEventHandler.PackStarterId); 
+		boostPackPrice.text = AlleTro.Bridge.getProductLocalizedPrice(AppEventHandler.PackBoostId);
 	}
 
 	private void setStarterPackAmounts()
 	{
-		Pack starterPackShop = PurchasesManager.Instance.GetPackWithId("com.lc.real.motor.bike.racing.starterpackshop");
+		Pack starterPackShop = PurchasesManager.Instance.GetPackWithId(AppEventHandler.PackStarterShopId);
 
 		starterPackImpulsesAmount.text = "X"+starterPackShop.ImpulsesAmount;
 		starterPackShieldsAmount.text = "X"+starterPackShop.ShieldsAmount;
@@ -89,7 +89,7 @@ public class ShopBoostBannerController : MonoBehaviour
 
 	private void setBoostPackAmounts()
 	{
-		Pack boostPack = PurchasesManager.Instance.GetPackWithId("com.lc.real.motor.bike.racing.boostpack");
+		Pack boostPack = PurchasesManager.Instance.GetPackWithId(AppEventHandler.PackBoostId);
 
 		boostPackImpulsesAmount.text = "X"+boostPack.ImpulsesAmount;
 		boostPackShieldsAmount.text = "X"+boostPack.ShieldsAmount;
@@ -100,12 +100,12 @@ public class ShopBoostBannerController : MonoBehaviour
 
 	public void OnStarterPackClicked()
 	{
-		buyPack(starterLimitedOfferController.OfferHasExpired()? "com.lc.real.motor.bike.racing.starterpackshop" : "com.lc.real.motor.bike.racing.packstarter");
+		buyPack(starterLimitedOfferController.OfferHasExpired()? AppEventHandler.PackStarterShopId : AppEventHandler.PackStarterId);
 	}
 
 	public void OnBoostPackClicked()
 	{
-		buyPack("com.lc.real.motor.bike.racing.boostpack");
+		buyPack(AppEventHandler.PackBoostId);
 	}
 
 	private void buyPack(string packId)
