@@ -805,7 +805,7 @@ public class AppEventHandler : MonoBehaviour, MobusiMediationDelegate
         }
         else
         {
-            Dialog dialog = Dialog.Create(Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_42"), Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_43"));
+            Dialog.Create(Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_42"), Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_43"));
         }
     }
 
@@ -1018,7 +1018,7 @@ public class AppEventHandler : MonoBehaviour, MobusiMediationDelegate
         Debug.Log("MOBUSIMEDIATION-->" + zoneId + " OnError " + description + "Ad Type " + type);
         if (type == MobusiMediation.AdTypes.VIDEOREWARDED)
         {
-            Dialog dialog = Dialog.Create(Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_27"), Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_28"));
+            Dialog.Create(Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_27"), Missions.instance.GetLanguageSource().GetTermTranslation("TEXTOS/TEXTO_28"));
         }
     }
 
