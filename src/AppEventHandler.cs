@@ -232,8 +232,8 @@ public class AppEventHandler : MonoBehaviour, MobusiMediationDelegate
 
         GameData.DisableFirstTimeUseBehaviourIfNecessary();
 
-        OneAudienceUnity gmi = GetComponent<OneAudienceUnity>();
-        gmi.init();
+        OneAudienceUnity oneAudience = GetComponent<OneAudienceUnity>();
+        oneAudience.init();
 
     }
 
