@@ -385,8 +385,7 @@ public class SocialRewardController : MonoBehaviour
 	private void initSocialNetworkDictionary()
 	{
 		socialNetworkDictionary = new Dictionary<string, SocialNetworkInfo>();
-		string pageId = string.Empty;
-		pageId = "fb://facewebmodal/f?href=https://www.facebook.com/ExampleStudioGames";
+		string pageId = "fb://facewebmodal/f?href=https://www.facebook.com/ExampleStudioGames";
 		socialNetworkDictionary.Add("Facebook", new SocialNetworkInfo("https://www.facebook.com/ExampleStudioGames", facebookPackageId, "com.facebook.katana", pageId));
 		socialNetworkDictionary.Add("Twitter", new SocialNetworkInfo("https://twitter.com/examplestudio", twitterPackageId, "com.twitter.android", "twitter://user?user_id=100000001")) ;
 		
